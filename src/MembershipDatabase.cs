@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.Data.SqlClient;
 using System.IO;
 using System.Xml.XPath;
-using ConversionDynamics.Utilities;
 using Newtonsoft.Json;
 
 namespace gallenex
