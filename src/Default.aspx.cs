@@ -160,7 +160,7 @@ namespace gallenex
             // AddMember.
             if (!IsValidEmail(txtEmail.Text))
             {
-                lblStatus.Text = "Sorry, this seems to be an invalid e-mail address. Please correct this.";
+                SetStatus("Sorry, this seems to be an invalid e-mail address. Please correct this.");
 
                 return;
             }
