@@ -445,12 +445,13 @@ namespace gallenex
 
                 message.Body = bodyBuilder.ToMessageBody();
 
-                var client = new MailKit.Net.Smtp.SmtpClient();
+                using var client = new MailKit.Net.Smtp.SmtpClient();
 
                 // Port 465 with useSsl means TLS from the start of the connection, not STARTTLS.
                 client.Connect(Util.SMTPCredentials.Server, 465, useSsl: true);
                 client.Authenticate(Util.SMTPCredentials.SMTPUsername, Util.SMTPCredentials.SMTPPassword);
-                client.SendAsync(message);
+                client.Send(message);
+                client.Disconnect(true);
 
                 Logger.AppendLog("[info]: Messsage sent successfully.");
 

@@ -90,6 +90,23 @@ namespace gallenex.Tests
             string alert = Assert.Single(Alerts(email));
             Assert.Contains("Subject: New Member For GALLENEX Mailing List", alert);
             Assert.Matches("To: .*" + Regex.Escape(Environment.GetEnvironmentVariable("GALLENEX_FROM")), alert);
+
+            // When the mail server fails the message (its Maildir has lost new/), the log says so.
+            string failed = FreshAddress();
+            string folder = Path.Combine(Environment.GetEnvironmentVariable("GALLENEX_MAILDIR"), "new");
+            Directory.Move(folder, folder + ".away");
+            try
+            {
+                Assert.Contains(Added, SignUp(failed).Html);
+            }
+            finally
+            {
+                Directory.Move(folder + ".away", folder);
+            }
+            string log = File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\GALLENEX\gallenex.log");
+            string sendLines = log.Substring(log.IndexOf("New Member: " + failed));
+            Assert.Contains("(SendEmail): ", sendLines);
+            Assert.DoesNotContain("Messsage sent successfully.", sendLines);
         }
 
         [Fact]
