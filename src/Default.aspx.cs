@@ -80,7 +80,7 @@ namespace gallenex
             {
                 try
                 {
-                    var conn = MembershipDatabase.CreateConnection();
+                    using var conn = MembershipDatabase.CreateConnection();
 
                     // Open throws on an already open connection, so a connection handed back open
                     // is closed first and then reopened.
@@ -91,10 +91,10 @@ namespace gallenex
 
                     conn.Open();
 
-                    var check = conn.CreateCommand();
+                    using var check = conn.CreateCommand();
                     check.CommandText = "SELECT * FROM members WHERE email=@email";
                     check.Parameters.AddWithValue("email", member.email);
-                    var reader = check.ExecuteReader();
+                    using var reader = check.ExecuteReader();
 
                     while (reader.Read())
                     {
@@ -113,7 +113,7 @@ namespace gallenex
 
                     if (!bDuplicateFound)
                     {
-                        var cmd = conn.CreateCommand();
+                        using var cmd = conn.CreateCommand();
 
                         cmd.CommandText = "INSERT INTO members(email, name, created, updated) VALUES (@email, @name, @created, @updated)";
 

@@ -34,6 +34,7 @@ namespace gallenex
             catch (Exception ex)
             {
                 Logger.AppendLog("ERROR (CreateConnection): " + ex.Message);
+                conn.Dispose();
                 // Callers get null on any open or setup failure and must check for it; the error
                 // is only logged.
                 return null;
@@ -54,7 +55,7 @@ namespace gallenex
                                             "created TEXT, " +
                                             "updated TEXT)";
 
-                SQLiteCommand command = conn.CreateCommand();
+                using SQLiteCommand command = conn.CreateCommand();
                 command.CommandText = zSql;
                 command.ExecuteNonQuery();
             }
