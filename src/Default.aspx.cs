@@ -225,9 +225,8 @@ namespace gallenex
             string strPayload = string.Empty;
             string strSettings = string.Empty;
 
-            // A fresh, empty credentials object is assigned before the registry is read. After any
-            // failure below, Util.SMTPCredentials is therefore non-null with empty fields, and the
-            // null checks in the send methods will not reload it.
+            // A fresh, empty credentials object is assigned before the registry is read. If reading
+            // throws, it is set back to null so that the next send loads it again.
             Util.SMTPCredentials = new CyleBex.AppCredentials();
 
             try
@@ -292,6 +291,7 @@ namespace gallenex
             {
 
                 Logger.AppendLog("!!ERROR (PopulateCreds): " + ex.Message);
+                Util.SMTPCredentials = null;
             }
 
         }
