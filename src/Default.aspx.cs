@@ -62,6 +62,10 @@ namespace gallenex
             article3.Visible = false;
             about.Visible = false;
 
+            ResetArticles();
+            lnkArticle0More.Visible = true;
+            lnkArticle0Close.Visible = false;
+
             // The timestamp is refreshed on each first load and each About click, not on other
             // postbacks.
             Timestamp.InnerHtml = "Last Synchronized: " + Util.GetTimestamp();
