@@ -17,6 +17,7 @@ namespace gallenex.Tests
         private const string Added = "Your email address was added to our mailing list. Thanks!";
         private const string Duplicate = "You are already on the mailing list.";
         private const string Invalid = "Sorry, this seems to be an invalid e-mail address. Please correct this.";
+        private static readonly string NewMailFolder = Path.Combine(Environment.GetEnvironmentVariable("GALLENEX_MAILDIR"), "new");
 
         private static string FreshAddress(string name = "member")
         {
@@ -34,14 +35,13 @@ namespace gallenex.Tests
         /// <summary>The alerts in the SMTP stand-in's Maildir that name the address, waiting up to the timeout for one.</summary>
         private static List<string> Alerts(string email, int seconds = 15)
         {
-            string folder = Path.Combine(Environment.GetEnvironmentVariable("GALLENEX_MAILDIR"), "new");
             List<string> found = new List<string>();
             for (int i = 0; i < seconds * 2 && found.Count == 0; i++)
             {
                 Thread.Sleep(500);
-                if (Directory.Exists(folder))
+                if (Directory.Exists(NewMailFolder))
                 {
-                    found = Directory.GetFiles(folder).Select(File.ReadAllText).Where(text => text.Contains(email)).ToList();
+                    found = Directory.GetFiles(NewMailFolder).Select(File.ReadAllText).Where(text => text.Contains(email)).ToList();
                 }
             }
             return found;
@@ -93,15 +93,14 @@ namespace gallenex.Tests
 
             // When the mail server fails the message (its Maildir has lost new/), the log says so.
             string failed = FreshAddress();
-            string folder = Path.Combine(Environment.GetEnvironmentVariable("GALLENEX_MAILDIR"), "new");
-            Directory.Move(folder, folder + ".away");
+            Directory.Move(NewMailFolder, NewMailFolder + ".away");
             try
             {
                 Assert.Contains(Added, SignUp(failed).Html);
             }
             finally
             {
-                Directory.Move(folder + ".away", folder);
+                Directory.Move(NewMailFolder + ".away", NewMailFolder);
             }
             string log = File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\GALLENEX\gallenex.log");
             string sendLines = log.Substring(log.IndexOf("New Member: " + failed));
