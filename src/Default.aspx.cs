@@ -244,13 +244,13 @@ namespace gallenex
                     return;
                 }
 
-                var t1 = rk.GetValue("Material");
-                var t2 = rk.GetValue("CESettings");
+                var materialValue = rk.GetValue("Material");
+                var settingsValue = rk.GetValue("CESettings");
 
-                if (t1 != null)
+                if (materialValue != null)
                 {
 
-                    strPayload = t1.ToString();
+                    strPayload = materialValue.ToString();
 
                     // Indexing the dynamic JSON object with a missing key yields null rather than
                     // throwing.
@@ -278,10 +278,10 @@ namespace gallenex
 
                 // Display settings are read independently of the credentials. Either value may be
                 // absent without affecting the other.
-                if (t2 != null)
+                if (settingsValue != null)
                 {
 
-                    strSettings = t2.ToString();
+                    strSettings = settingsValue.ToString();
 
                     dynamic settings = JsonConvert.DeserializeObject(strSettings);
 
