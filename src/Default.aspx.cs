@@ -368,10 +368,8 @@ namespace gallenex
                 var message = new MimeMessage();
                 var bodyBuilder = new BodyBuilder();
 
-                MailboxAddress me = new MailboxAddress(Util.SMTPCredentials.DisplayName, Util.SMTPCredentials.FromAddress);
-
-                message.From.Add((InternetAddress)me);
-                message.ReplyTo.Add((InternetAddress)new MailboxAddress(Util.SMTPCredentials.DisplayName, Util.SMTPCredentials.FromAddress));
+                message.From.Add(new MailboxAddress(Util.SMTPCredentials.DisplayName, Util.SMTPCredentials.FromAddress));
+                message.ReplyTo.Add(new MailboxAddress(Util.SMTPCredentials.DisplayName, Util.SMTPCredentials.FromAddress));
 
                 foreach (string s in lstToRecipients)
                 {
