@@ -190,9 +190,6 @@ namespace gallenex
             }
 
 
-            List<string> lstRecipients = new List<string>();
-            lstRecipients.Add(txtEmail.Text);
-
             // The alert is sent only for a fresh insert. It is not sent for duplicates or
             // failures.
             if (strMsg == "Your email address was added to our mailing list. Thanks!")
@@ -344,8 +341,6 @@ namespace gallenex
 
         private void SendEmail(List<string> lstToRecipients, string subject, string body, List<string> lstBCCRecipients = null, List<string> lstCCRecipients = null)
         {
-            string strMsgFrom = string.Empty;           
-
             // Execution continues after this log. A null list then fails at the foreach and an
             // empty one at lstToRecipients[0]; both land in the catch below.
             if (lstToRecipients == null || lstToRecipients.Count == 0)
@@ -485,8 +480,6 @@ namespace gallenex
                         
                         string strFromAddr = Util.SMTPCredentials.FromAddress;
 
-                        List<string> lstToStrings = new List<string>();
-
                         SendEmail(lstToRecipients, subject, body, lstBCCRecipients, lstCCRecipients);
                     }
                     catch (Exception ex)
@@ -522,7 +515,7 @@ namespace gallenex
 
 
                 body = "<strong>GALLENEX Alert:</strong><br />" +
-                        "" + body;
+                        body;
 
 
                 // The alert goes to the configured From address, so organisers receive it in the
